@@ -21,6 +21,7 @@ public class GameManager : MonoBehaviour
     public GameObject MinimapGameObject;
     public GameObject MissionsUIGameObject;
     public MissionResultsOverlayController MissionResultsOverlayController;
+    public MissionResultsMenu MissionResultsMenu;
     public GameObject PlayerCarGameObject;
     public GameObject TilemapGridGameObject;
     /// <summary>
@@ -50,7 +51,9 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public Constants.GameState GameState { get; private set; } = Constants.GameState.Playing;
 
-    public int Money { get; private set; }
+    public int Money { get; set; }
+    public bool IsPaused { get; set; }
+    public bool CanPause { get; set; } = true;
     public AudioFile CurrentMusicFile { get; set; }
     #endregion
     
