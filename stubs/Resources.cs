@@ -28,9 +28,12 @@ namespace UnityEngine
             (".xml", Text), (".txt", Text), (".json", Text), (".csv", Text),
             (".asset", f => ScriptableObject.CreateInstance<Tile>()),
             (".png", f => new Sprite()),
-            (".wav", f => new AudioClip()), (".ogg", f => new AudioClip()), (".mp3", f => new AudioClip()),
+            (".wav", Clip), (".ogg", Clip), (".mp3", Clip),
             (".renderTexture", f => new RenderTexture(256, 256, 24)),
         };
+
+        /// <summary>A placeholder clip: two minutes of silence.</summary>
+        private static Object Clip(string file) => new AudioClip { length = 120f };
 
         private static Object Text(string file) => new TextAsset(File.ReadAllText(file));
 
