@@ -43,7 +43,7 @@ public class Commands
                     KeyCode key = Enum.Parse<KeyCode>(words[1], true);
                     return Step(() => EngineLoop.PressKey(key), 1);
                 case "click":
-                    return Step(() => Click(words[1]), 0);
+                    return Step(() => Click(words[1]), 1);
                 case "status":
                     return string.Join("\n", Status());
                 case "map":

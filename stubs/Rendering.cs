@@ -7,8 +7,10 @@ namespace UnityEngine
     /// <summary>A camera; Render draws nothing, it fills the target texture with the background colour.</summary>
     public class Camera : Behaviour
     {
-        /// <summary>The first enabled camera on an active object of the scene.</summary>
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
+        private static Camera _Main;
+
+        /// <summary>The first enabled camera on an active object of the scene, kept while it stays so.</summary>
+        public static Camera main => _Main != null && _Main.isActiveAndEnabled ? _Main : _Main = FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
 
         public float aspect = 16f / 9f;
         public bool orthographic;
