@@ -163,7 +163,8 @@ public class Commands
         Vector3Int origin = game.RoadsTilemap.origin, size = game.RoadsTilemap.size;
         Vector3Int car = game.RoadsTilemap.WorldToCell(game.PlayerCarGameObject.transform.position);
         var missions = MissionsManager.Instance.GeneratedMissions.Values.Select(m => m.MissionSpawnPosition).ToHashSet();
-        var garages = Object.FindObjectsOfType<GarageController>().Select(g => game.BuildingsTilemap.WorldToCell(g.transform.position)).ToHashSet();
+        var garages = Object.FindObjectsOfType<GarageController>().Select(g => game.BuildingsTilemap.WorldToCell(g.transform.position))
+                            .Select(c => new Vector3Int(c.x, c.y, Constants.TilemapZPosition)).ToHashSet();
         var map = new StringBuilder();
         for (int digit = 10; digit >= 1; digit /= 10)
         {
