@@ -89,7 +89,8 @@ public class Commands
         {
             EngineLoop.Frame(FrameTime);
             List<string> current = Status();
-            output.AddRange(Diff(previous, current).Where(l => !previous.Select(Key).Contains(Key(l)) || !current.Select(Key).Contains(Key(l)) || EventKeys.Contains(Key(l)))
+            HashSet<string> previousKeys = previous.Select(Key).ToHashSet(), currentKeys = current.Select(Key).ToHashSet();
+            output.AddRange(Diff(previous, current).Where(l => !previousKeys.Contains(Key(l)) || !currentKeys.Contains(Key(l)) || EventKeys.Contains(Key(l)))
                                                    .Select(l => $"frame {Time.frameCount}: {l}"));
             previous = current;
         }

@@ -128,11 +128,19 @@ public class MissionInfoMenu : MonoBehaviour
     {
         if (_Mission is WagerRaceMission wagerRace)
         {
-            wagerRace.SetWagerValues(_Wager, (int)(_Wager * wagerRace.DifficultyData[_SelectedDifficulty].OddsMultiplier));
+            wagerRace.SetWagerValues(_Wager, GetReturns(wagerRace));
         }
 
         Close();
         MissionsManager.Instance.StartMission(_Mission, _SelectedDifficulty);
+    }
+
+    /// <summary>
+    /// A wager race's returns: the wager at the selected difficulty's odds.
+    /// </summary>
+    private int GetReturns(WagerRaceMission wagerRace)
+    {
+        return (int)(_Wager * wagerRace.DifficultyData[_SelectedDifficulty].OddsMultiplier);
     }
 
     /// <summary>
@@ -182,7 +190,7 @@ public class MissionInfoMenu : MonoBehaviour
         if (_Mission is WagerRaceMission race)
         {
             info.Append("WAGER: $").Append(_Wager)
-                .Append(", RETURNS: $").Append((int)(_Wager * race.DifficultyData[_SelectedDifficulty].OddsMultiplier));
+                .Append(", RETURNS: $").Append(GetReturns(race));
         }
 
         _InfoText.text = info.ToString();
