@@ -199,12 +199,12 @@ public class AudioManager : MonoBehaviour
         foreach (AudioSource source2 in snapshot)
         {
             // The match is by clip, not by source, so any source sharing the clip triggers
-            // stopping the source passed in. The source is dropped from the pool, so it is not
-            // reused by PlaySFX afterwards.
+            // stopping the source passed in. The source is dropped from the pool and destroyed,
+            // so PlaySFX adds a new one when needed.
             if (source2.clip == source.clip)
             {
                 source.Stop();
-                _SFXSources.Remove(source);
+                if (_SFXSources.Remove(source)) Destroy(source);
                 break;
             }
         }

@@ -37,15 +37,30 @@ public class BuildingController : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// Whether the player stayed in the trigger in the last physics step. A frame may run no step or several.
+    /// </summary>
+    private bool _IsPlayerInTrigger;
+
+    private void FixedUpdate()
+    {
+        _IsPlayerInTrigger = false;
+    }
+
     private void OnTriggerStay2D(Collider2D collision)
     {
-        // Input.GetKeyDown is true only in the frame of the press, so the press must land while
-        // the player stays in the trigger.
+        _IsPlayerInTrigger |= collision.name == Constants.PlayerCarObjectName;
+    }
+
+    private void Update()
+    {
+        // Input.GetKeyDown is true only in the frame of the press, so it is read here, once a
+        // frame, while the player stays in the trigger.
         if (GameManager.Instance.GameState == Constants.GameState.Playing) //In case the game is paused
         {
             if (Input.GetKeyDown(Constants.InteractKeyCode)) //Interacted
             {
-                if(collision.name == Constants.PlayerCarObjectName) //Only for the player.
+                if(_IsPlayerInTrigger) //Only for the player.
                 {
                     Mission missionRef = GetMission();
 

@@ -187,10 +187,8 @@ public class BuildingsManager : MonoBehaviour
                 }
             }
 
-            if (tilePos.y > 0)
+            if (tilePos.y < GameManager.Instance.RoadsTilemap.size.y)
             {
-                // The y + 1 neighbour sits above the tile, so it is read here even though the
-                // guard tests y > 0.
                 TileBase aboveTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(tilePos.x, tilePos.y + 1, tilePos.z));
                 if (aboveTile != null)
                 {
@@ -201,7 +199,7 @@ public class BuildingsManager : MonoBehaviour
                 }
             }
 
-            if (tilePos.y < GameManager.Instance.RoadsTilemap.size.y)
+            if (tilePos.y > 0)
             {
                 TileBase belowTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(tilePos.x, tilePos.y - 1, tilePos.z));
                 if (belowTile != null)
@@ -229,9 +227,8 @@ public class BuildingsManager : MonoBehaviour
             Randomizer.Regenerate();
 
             // System.Random.Next excludes its upper bound, so this index ranges over 0 to Count -
-            // 2. With one road-facing side the result is always 0, and with the four fallback
-            // rotations the last entry, 270, is never chosen.
-            int randomRotationIndex = Randomizer.RNG.Next(0, availableRotations.Count - 1);
+            // 1. With one road-facing side the result is always 0.
+            int randomRotationIndex = Randomizer.RNG.Next(0, availableRotations.Count);
 
             // Rounds the tile position down to the start of its mission spawn chunk. With a chunk
             // size of 8, x = 19 gives Floor(2.375) * 8 = 16, and dividing by 8 again gives chunk
@@ -382,12 +379,11 @@ public class BuildingsManager : MonoBehaviour
         {
             Randomizer.Regenerate();
 
-            // The upper bound is exclusive, so the last road-facing tile is never chosen. With a
-            // single candidate the index is always 0, and a second call finds that index already
-            // taken.
-            int tileIndex = Randomizer.RNG.Next(0, availableBuildingTiles.Count - 1);
+            // The upper bound is exclusive, so every road-facing tile can be chosen. With no
+            // candidate the index 0 is out of range and the loop ends below.
+            int tileIndex = Randomizer.RNG.Next(0, availableBuildingTiles.Count);
 
-            if (!_UsedKeyIndexes.Contains(tileIndex))
+            if (tileIndex < availableBuildingTiles.Count && !_UsedKeyIndexes.Contains(tileIndex))
             {
                 _UsedKeyIndexes.Add(tileIndex);
 
@@ -395,10 +391,8 @@ public class BuildingsManager : MonoBehaviour
             }
             else
             {
-                // The retry loop stops only when the number of used indexes reaches the total tile
-                // count, not the count of road-facing candidates. When road-facing candidates are
-                // fewer than the total, this loop can spin once every candidate has been used.
-                if (_UsedKeyIndexes.Count >= _BuildingTiles.Count)
+                // The retry loop stops once every road-facing candidate has been used.
+                if (_UsedKeyIndexes.Count >= availableBuildingTiles.Count)
                 {
                     return null;
                 }

@@ -5,6 +5,7 @@ using UnityEngine.Tilemaps;
 using System.Xml.Linq;
 using System.IO;
 using System;
+using System.Globalization;
 
 public class BuildingInstance
 {
@@ -77,9 +78,7 @@ public class SkyscraperModel : BuildingModel
         {
             if (base.Parse(modelElem))
             {
-                // Convert.ToSingle uses the current culture, so a decimal separator in the XML can
-                // parse differently by locale.
-                StoreyHeightMultiplier = Convert.ToSingle(modelElem.Attribute("StoreyHeightMultiplier").Value);
+                StoreyHeightMultiplier = Convert.ToSingle(modelElem.Attribute("StoreyHeightMultiplier").Value, CultureInfo.InvariantCulture);
 
                 return true;
             }
@@ -109,7 +108,7 @@ public class CommercialModel : BuildingModel
         {
             if (base.Parse(modelElem))
             {
-                StoreyHeightMultiplier = Convert.ToSingle(modelElem.Attribute("StoreyHeightMultiplier").Value);
+                StoreyHeightMultiplier = Convert.ToSingle(modelElem.Attribute("StoreyHeightMultiplier").Value, CultureInfo.InvariantCulture);
 
                 return true;
             }

@@ -367,7 +367,7 @@ public class GameManager : MonoBehaviour
                     colourWest = TerrainTilemap.GetColor(new Vector3Int(key.x - 1, key.y, key.z));
                 }
 
-                if (key.x < RoadsTilemap.size.x)
+                if (key.x < terrainSize.x - 1)
                 {
                     colourEast = TerrainTilemap.GetColor(new Vector3Int(key.x + 1, key.y, key.z));
                 }
@@ -377,7 +377,7 @@ public class GameManager : MonoBehaviour
                     colourSouth = TerrainTilemap.GetColor(new Vector3Int(key.x, key.y - 1, key.z));
                 }
 
-                if (key.y < RoadsTilemap.size.y)
+                if (key.y < terrainSize.y - 1)
                 {
                     colourNorth = TerrainTilemap.GetColor(new Vector3Int(key.x, key.y + 1, key.z));
                 }
@@ -454,7 +454,7 @@ public class GameManager : MonoBehaviour
 
         // Rotates the car 90 degrees when it starts on a horizontal road, so it faces along the
         // road.
-        if(RoadsTilemap.GetTile(Vector3Int.RoundToInt(centre)).name.Contains("horRoad"))
+        if(RoadsTilemap.GetTile(RoadsTilemap.WorldToCell(centre)).name.Contains("horRoad"))
         {
             PlayerCarGameObject.transform.eulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
         }
@@ -517,7 +517,8 @@ public class GameManager : MonoBehaviour
         {
             Camera.main.transform.position = new Vector3(GameController.Instance.LSystem.Drawer.CityTopRightTilePosition.x, Camera.main.transform.position.y, ConfigurationManager.Instance.Core.CameraZPosition);
         }
-        else if (Camera.main.transform.position.y >= GameController.Instance.LSystem.Drawer.CityTopLeftTilePosition.y)
+
+        if (Camera.main.transform.position.y >= GameController.Instance.LSystem.Drawer.CityTopLeftTilePosition.y)
         {
             Camera.main.transform.position = new Vector3(Camera.main.transform.position.x, GameController.Instance.LSystem.Drawer.CityTopLeftTilePosition.y, ConfigurationManager.Instance.Core.CameraZPosition);
         }

@@ -77,9 +77,7 @@ public class LSystemDrawer : MonoBehaviour
         // replace it if its neighbours say otherwise.
         Vector3Int cellPosition = new Vector3Int(GameManager.Instance.RoadsTilemap.size.x / 2, GameManager.Instance.RoadsTilemap.size.y / 2, Constants.TilemapZPosition);
 
-        // This passes an instance rather than the prefab, and DrawRoadAndSetTile instantiates it
-        // once more.
-        DrawRoadAndSetTile(cellPosition, Object.Instantiate(leftJunctionRoadModel) as GameObject, Constants.LeftJunctionRoadTileID);
+        DrawRoadAndSetTile(cellPosition, leftJunctionRoadModel, Constants.LeftJunctionRoadTileID);
 
         for (int x = GameManager.Instance.RoadsTilemap.origin.x; x < GameManager.Instance.RoadsTilemap.origin.x + GameManager.Instance.RoadsTilemap.size.x; x++)
         {
@@ -262,9 +260,11 @@ public class LSystemDrawer : MonoBehaviour
 
         _RoadGameObjects[cellPosition] = roadGameObject;
 
-        // Appended on every call, so a cell drawn first and then finalized shows up more than
-        // once.
-        RoadPositions.Add(cellPosition);
+        // Appended once per cell, though a cell drawn first is redrawn when finalized.
+        if (!RoadPositions.Contains(cellPosition))
+        {
+            RoadPositions.Add(cellPosition);
+        }
 
         MinimapManager.Instance.DrawMinimapTile(cellPosition, ColoursManager.Instance.Colours["MinimapRoad"].Colour);
 

@@ -182,6 +182,7 @@ public class MessageBoxManager : MonoBehaviour
 
     public async Task<int> Show(string title, string text)
     {
+        while (IsShowingMessageBox) await ClosedTask.Task;
         _TitleText.SetText(title);
         _MessageText.SetText(text);
         _Buttons = new List<string> { "OK" };
@@ -190,6 +191,7 @@ public class MessageBoxManager : MonoBehaviour
 
     public async Task<int> Show(string title, string text, List<string> buttons)
     {
+        while (IsShowingMessageBox) await ClosedTask.Task;
         _TitleText.SetText(title);
         _MessageText.SetText(text);
         _Buttons = buttons;

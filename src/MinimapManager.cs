@@ -102,8 +102,8 @@ public class MinimapManager : MonoBehaviour
             // Setup temporary render texture for minimap capture
             RenderTexture.active = _ReferenceCamera.targetTexture;
 
-            // This changes the camera's position, size, culling mask and background, and fills
-            // _FullTextures and the overscan fields that Update relies on.
+            // This changes the camera's position, size, culling mask and background, and sets the
+            // overscan fields that Update relies on.
             Texture2D fullMinimapImageTexture = GetFullMinimapImageTexture();
 
             // Reset state
@@ -184,10 +184,8 @@ public class MinimapManager : MonoBehaviour
             // Calculate u,v rect with sampling coords at the center of the player
             float playerSamplingX = playerUvX - (Zoom / 2.0f);
             float playerSamplingY = playerUvY - (Zoom / 2.0f);
-            Mathf.Clamp(playerSamplingX, 0f, 1f);
-            Mathf.Clamp(playerSamplingY, 0f, 1f);
-            // The rect is built from the unclamped sampling values, so near the map edge the
-            // window can extend past 0..1.
+            playerSamplingX = Mathf.Clamp(playerSamplingX, 0f, 1f);
+            playerSamplingY = Mathf.Clamp(playerSamplingY, 0f, 1f);
             _MinimapImage.uvRect = new Rect(playerSamplingX, playerSamplingY, Zoom, Zoom);
 
             // Calculate all minimap icon positions
@@ -197,11 +195,11 @@ public class MinimapManager : MonoBehaviour
 
                 bool showIcon = true;
 
-                // When this flag is set, the icon is hidden while a mission is active and shown
+                // When this flag is set, the icon is shown while a mission is active and hidden
                 // otherwise.
                 if ((minimapIcon.Flags & (int)Constants.MinimapIconFlags.ShowOnlyWhenInMission) != 0)
                 {
-                    showIcon = !MissionsManager.Instance.IsOnMission;
+                    showIcon = MissionsManager.Instance.IsOnMission;
                 }
                 
                 // Calculate the u,v offset for the minimap icons
@@ -427,8 +425,7 @@ public class MinimapManager : MonoBehaviour
                 int count = 0;
                 // This walks x outer and y inner, the same order in which CreateFullTextures
                 // appends captures. Changing either loop order would place tiles in the wrong
-                // cells. _FullTextures is only ever appended to, so indexing from 0 assumes a
-                // single capture run.
+                // cells. The captures are destroyed and cleared once copied.
                 for (int xPos = 0; xPos < (_SingleTextureSize.Width * _XIterations); xPos += _SingleTextureSize.Width)
                 {
                     for (int yPos = 0; yPos < (_SingleTextureSize.Height * _YIterations); yPos += _SingleTextureSize.Height)
@@ -438,6 +435,9 @@ public class MinimapManager : MonoBehaviour
                         count++;
                     }
                 }
+
+                _FullTextures.ForEach(texture => Destroy(texture));
+                _FullTextures.Clear();
 
                 _XOverscan = 0f;
                 _YOverscan = 0f;
@@ -600,6 +600,8 @@ public class MinimapManager : MonoBehaviour
                 combinedTexture.SetPixels(combinedPixels.ToArray());
                 combinedTexture.Apply();
                 _FullTextures.Add(combinedTexture);
+                Destroy(buildingsImage);
+                Destroy(roadsImage);
             }
         }
         return true;

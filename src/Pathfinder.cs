@@ -84,7 +84,7 @@ public static class Pathfinder
                 if (closedList.Any(x => x.Position == neighbourNode.Position)) continue;
 
                 int tempGCost = currentNode.GCost + CalculateDistanceCost(currentNode, neighbourNode);
-                if (tempGCost < neighbourNode.GCost)
+                if (tempGCost < (openList.Find(x => x.Position == neighbourNode.Position)?.GCost ?? neighbourNode.GCost))
                 {
                     neighbourNode.Parent = currentNode;
                     neighbourNode.GCost = tempGCost;

@@ -171,10 +171,10 @@ public class StreetsManager : MonoBehaviour
     string GenerateStreetName()
     {
         Randomizer.Regenerate();
-        int randomPrefixIndex = Randomizer.RNG.Next(0, _Prefixes.Count - 1);
+        int randomPrefixIndex = Randomizer.RNG.Next(0, _Prefixes.Count);
         Randomizer.Regenerate();
-        int randomSuffixIndex = Randomizer.RNG.Next(0, _Suffixes.Count - 1);
-        name = _Prefixes[randomPrefixIndex] + " " + _Suffixes[randomSuffixIndex];
-        return name;
+        int randomSuffixIndex = Randomizer.RNG.Next(0, _Suffixes.Count);
+        string streetName = _Prefixes[randomPrefixIndex] + " " + _Suffixes[randomSuffixIndex];
+        return streetName;
     }
 }
