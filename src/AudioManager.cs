@@ -204,7 +204,10 @@ public class AudioManager : MonoBehaviour
             if (source2.clip == source.clip)
             {
                 source.Stop();
-                if (_SFXSources.Remove(source)) Destroy(source);
+                if (_SFXSources.Remove(source))
+                {
+                    Destroy(source);
+                }
                 break;
             }
         }

@@ -182,7 +182,12 @@ public class MessageBoxManager : MonoBehaviour
 
     public async Task<int> Show(string title, string text)
     {
-        while (IsShowingMessageBox) await ClosedTask.Task;
+        // A box that is still open is awaited first, so its caller gets its own click.
+        while (IsShowingMessageBox)
+        {
+            await ClosedTask.Task;
+        }
+
         _TitleText.SetText(title);
         _MessageText.SetText(text);
         _Buttons = new List<string> { "OK" };
@@ -191,7 +196,12 @@ public class MessageBoxManager : MonoBehaviour
 
     public async Task<int> Show(string title, string text, List<string> buttons)
     {
-        while (IsShowingMessageBox) await ClosedTask.Task;
+        // A box that is still open is awaited first, so its caller gets its own click.
+        while (IsShowingMessageBox)
+        {
+            await ClosedTask.Task;
+        }
+
         _TitleText.SetText(title);
         _MessageText.SetText(text);
         _Buttons = buttons;

@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 
@@ -68,6 +72,7 @@ public class CityTests
         }
 
         Assert.All(new[] { "hor", "ver", "Corner", "Junction" }, piece => Assert.Contains(names.Values, name => name.Contains(piece)));
+        Assert.Equal(roads.Count, Object.FindObjectsOfType<MeshFilter>().Count(model => model.name.Contains("Road")));
         Assert.True(StreetsManager.Instance.Streets.Values.Distinct().Count() > 1);
 
         Assert.Equal(new[] { Constants.CarType.LowEnd, Constants.CarType.MediumEnd, Constants.CarType.HighEnd },
@@ -81,6 +86,49 @@ public class CityTests
             Assert.DoesNotContain(new Vector3Int(cell.x, cell.y, 0), roads);
         });
         Assert.Contains(TestGame.CarCell, roads);
+    }
+
+    [Fact]
+    public void Buildings_FewerRoadFacingTilesThanGarages_FailWithAMessage()
+    {
+        // Roads along the bottom row and up the right column, with no margin around them, leave two road-facing tiles.
+        string configuration = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Configuration.xml");
+        string text = File.ReadAllText(configuration);
+        File.WriteAllText(configuration, text.Replace("<CityBoxFillMargin>2</CityBoxFillMargin>", "<CityBoxFillMargin>0</CityBoxFillMargin>"));
+        try
+        {
+            SceneBuilder.Build(TestGame.Seed);
+            GameController.Instance.LSystem.Axiom = "F+F";
+            GameController.Instance.LSystem.Rules = new LSystemRule[0];
+            GameController.Instance.LSystem.Drawer.StartingLength = 2;
+            Assert.True(Task.Run(EngineLoop.Play).Wait(System.TimeSpan.FromSeconds(30)), "garage placement hangs");
+        }
+        finally
+        {
+            File.WriteAllText(configuration, text);
+        }
+
+        Assert.Equal(2, BuildingsManager.Instance.Garages.Count);
+        Assert.Equal("Buildings Placement Failed!", TestGame.Text("MessageBoxContent/MessageBox/BackgroundPanelOrange/TitleText"));
+    }
+
+    [Fact]
+    public void BuildingModels_ReadDecimalStoreyMultipliers_InACommaLocale()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var skyscraper = new SkyscraperModel();
+            var commercial = new CommercialModel();
+            Assert.True(skyscraper.Parse(XElement.Parse("<SkyscraperModel Path=\"a\" ID=\"A\" StoreyHeightMultiplier=\"1.5\" />")));
+            Assert.True(commercial.Parse(XElement.Parse("<CommercialModel Path=\"b\" ID=\"B\" StoreyHeightMultiplier=\"0.75\" />")));
+            Assert.Equal((1.5f, 0.75f), (skyscraper.StoreyHeightMultiplier, commercial.StoreyHeightMultiplier));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -147,5 +195,17 @@ public class CityTests
         Assert.All(path.Skip(1), node => Assert.Contains(node.Position, roads));
         Assert.All(path.Zip(path.Skip(1)), step => Assert.Equal(1, Mathf.Abs(step.First.Position.x - step.Second.Position.x) + Mathf.Abs(step.First.Position.y - step.Second.Position.y)));
         Assert.Null(Pathfinder.FindPath(Centre, new Vector3Int(0, 0, 0)));
+
+        // Two routes round a loop reach its bottom-right corner; the shortest path takes the lower one, 17 steps.
+        string[] rows = { "   E  ", " ###  ", " #    ", " #    ", "## ###", "#  # S", "#  ###", "####  " };
+        roads.Clear();
+        for (int y = 0; y < rows.Length; y++)
+        {
+            roads.UnionWith(rows[y].Select((c, x) => (c, new Vector3Int(x, rows.Length - 1 - y, 0))).Where(cell => cell.c != ' ').Select(cell => cell.Item2));
+        }
+
+        GameController.Instance.LSystem.Drawer.RoadPositions.Clear();
+        GameController.Instance.LSystem.Drawer.RoadPositions.AddRange(roads);
+        Assert.Equal(18, Pathfinder.FindPath(new Vector3Int(5, 2, 0), new Vector3Int(3, 7, 0)).Count);
     }
 }

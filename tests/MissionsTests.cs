@@ -36,8 +36,12 @@ public class MissionsTests
         AudioFile ambient = GameManager.Instance.CurrentMusicFile;
         var mission = TestGame.FindMission<TimeTrialMission>();
         int money = GameManager.Instance.Money;
+        MinimapManager.Instance.AddIcon(mission.Destination, "InMissionIcon", Color.white, Vector2.one, (int)MinimapIconFlags.ShowOnlyWhenInMission);
+        TestGame.Frames(1);
+        Assert.False(TestGame.UI("Minimap/Mask/Icons/InMissionIcon").activeSelf);
 
         TestGame.StartThroughMenu(mission, "MediumButton");
+        Assert.True(TestGame.UI("Minimap/Mask/Icons/InMissionIcon").activeSelf);
         Assert.Equal(MissionDifficulties.Medium, mission.SelectedDifficulty);
         Assert.True(TestGame.UI("MissionsUI/TimeTrial").activeSelf);
         Assert.Contains(GameManager.Instance.CurrentMusicFile, AudioManager.Instance.AudioGroups["MissionsBGMGroup"].Files.Values);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,6 +56,14 @@ public class PlayerViewTests
         Assert.Equal(street, StreetAt(second));
         Assert.Empty(StreetAt(TestGame.Roads.First(cell => TileAt(cell).Contains("Junction"))));
         Assert.Empty(StreetAt(new Vector3Int(2, 2, 0)));
+
+        // Each name joins a prefix and a suffix from the files; the last lines are drawn too.
+        string[] Lines(string file) => File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Streets", file + ".txt"));
+        string[] prefixes = Lines("Prefixes"), suffixes = Lines("Suffixes");
+        var names = StreetsManager.Instance.Streets.Values.Distinct().ToList();
+        Assert.All(names, name => Assert.Contains(name, prefixes.SelectMany(prefix => suffixes.Select(suffix => prefix + " " + suffix))));
+        Assert.Contains(names, name => name.StartsWith(prefixes.Last() + " "));
+        Assert.Contains(names, name => name.EndsWith(" " + suffixes.Last()));
     }
 
     [Fact]
@@ -115,6 +124,16 @@ public class PlayerViewTests
 
         Assert.Equal(1, ClickOf(new List<string> { "Yes", "No" }, "RightButton"));
         Assert.Equal(1, ClickOf(new List<string> { "Save", "Load", "Quit" }, "CentreButton"));
+
+        // A second Show waits until the first box closes, then shows its own.
+        SynchronizationContext.SetSynchronizationContext(null);
+        Task<int> first = MessageBoxManager.Instance.Show("First", "Text");
+        Task<int> second = MessageBoxManager.Instance.Show("Second", "Text", new List<string> { "Yes", "No" });
+        TestGame.Click(Buttons + "CentreButton");
+        Assert.Equal((true, 0), (first.IsCompleted, first.Result));
+        Assert.Equal("Second", TestGame.Text("MessageBoxContent/MessageBox/BackgroundPanelOrange/TitleText"));
+        TestGame.Click(Buttons + "RightButton");
+        Assert.Equal(1, second.Result);
     }
 
     [Fact]
