@@ -126,11 +126,12 @@ public class PlayerViewTests
         Assert.Equal(1, ClickOf(new List<string> { "Save", "Load", "Quit" }, "CentreButton"));
 
         // A second Show waits until the first box closes, then shows its own.
-        SynchronizationContext.SetSynchronizationContext(null);
         Task<int> first = MessageBoxManager.Instance.Show("First", "Text");
         Task<int> second = MessageBoxManager.Instance.Show("Second", "Text", new List<string> { "Yes", "No" });
         TestGame.Click(Buttons + "CentreButton");
-        Assert.Equal((true, 0), (first.IsCompleted, first.Result));
+        Assert.True(first.Wait(1000));
+        Assert.Equal(0, first.Result);
+        Assert.True(SpinWait.SpinUntil(() => TestGame.UI(Buttons + "RightButton").activeSelf, 1000));
         Assert.Equal("Second", TestGame.Text("MessageBoxContent/MessageBox/BackgroundPanelOrange/TitleText"));
         TestGame.Click(Buttons + "RightButton");
         Assert.Equal(1, second.Result);
