@@ -46,6 +46,14 @@ public class StreetsManager : MonoBehaviour
         {
             _Prefixes = Utilities.ReadIxes("Streets/Prefixes");
             _Suffixes = Utilities.ReadIxes("Streets/Suffixes");
+
+            // A missing file gives an empty list, and every street name takes a part from each.
+            if (_Prefixes.Count == 0 || _Suffixes.Count == 0)
+            {
+                Preloader.ExceptionMessage = "No street name prefixes or suffixes were read.";
+                return false;
+            }
+
             return true;
         }
         catch (System.Exception e)

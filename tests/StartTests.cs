@@ -30,6 +30,7 @@ public class StartTests
     [Theory]
     [InlineData("Configuration.xml", "<Configuration><Core>")]
     [InlineData("AudioFiles.xml", null)]
+    [InlineData("Streets/Prefixes.txt", null)]
     public void Start_WithABrokenDataFile_ShowsTheFailureAndGeneratesNothing(string file, string content)
     {
         string path = Path.Combine(AppContext.BaseDirectory, "Resources", file);
