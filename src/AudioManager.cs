@@ -165,9 +165,9 @@ public class AudioManager : MonoBehaviour
     //Is a sound paused
     public bool IsSFXPaused(AudioSource source)
     {
-        foreach (AudioSource source2 in this._PausedSFXSources)
+        foreach (AudioSource pausedSource in this._PausedSFXSources)
         {
-            if(source2 == source)
+            if(pausedSource == source)
             {
                 return true;
             }
@@ -196,12 +196,12 @@ public class AudioManager : MonoBehaviour
     public void StopSFX(AudioSource source)
     {
         List<AudioSource> snapshot = _SFXSources.ToList();
-        foreach (AudioSource source2 in snapshot)
+        foreach (AudioSource pooledSource in snapshot)
         {
             // The match is by clip, not by source, so any source sharing the clip triggers
             // stopping the source passed in. The source is dropped from the pool and destroyed,
             // so PlaySFX adds a new one when needed.
-            if (source2.clip == source.clip)
+            if (pooledSource.clip == source.clip)
             {
                 source.Stop();
                 if (_SFXSources.Remove(source))

@@ -631,9 +631,9 @@ public class BuildingsManager : MonoBehaviour
 
             Randomizer.Regenerate();
 
-            int building = Randomizer.RNG.Next(0, skyscraperModels.Count);
+            int modelIndex = Randomizer.RNG.Next(0, skyscraperModels.Count);
 
-            SkyscraperModel buildingModel = skyscraperModels[building];
+            SkyscraperModel buildingModel = skyscraperModels[modelIndex];
 
             float rotation = Utilities.GetRandomNESWRotation();
 
@@ -691,13 +691,13 @@ public class BuildingsManager : MonoBehaviour
     {
         try
         {
-            List<CommercialModel> commercialismModels = BuildingsInfo.BuildingModels.Values.Where(x => x.GetType() == typeof(CommercialModel)).Cast<CommercialModel>().ToList();
+            List<CommercialModel> commercialModels = BuildingsInfo.BuildingModels.Values.Where(x => x.GetType() == typeof(CommercialModel)).Cast<CommercialModel>().ToList();
 
             Randomizer.Regenerate();
 
-            int building = Randomizer.RNG.Next(0, commercialismModels.Count);
+            int modelIndex = Randomizer.RNG.Next(0, commercialModels.Count);
 
-            CommercialModel buildingModel = commercialismModels[building];
+            CommercialModel buildingModel = commercialModels[modelIndex];
 
             float rotation = Utilities.GetRandomNESWRotation();
 
@@ -754,9 +754,9 @@ public class BuildingsManager : MonoBehaviour
 
             Randomizer.Regenerate();
 
-            int building = Randomizer.RNG.Next(0, houseModels.Count);
+            int modelIndex = Randomizer.RNG.Next(0, houseModels.Count);
 
-            HouseModel buildingModel = houseModels[building];
+            HouseModel buildingModel = houseModels[modelIndex];
 
             float rotation = Utilities.GetRandomNESWRotation();
 

@@ -258,17 +258,17 @@ public class GameManager : MonoBehaviour
         // Number of colour chunks, rounded up. A 200-wide map with 32-wide chunks gives 7.
         var xDimension =
             Convert.ToInt32(Math.Ceiling((float)RoadsTilemap.size.x / ConfigurationManager.Instance.Terrain.TerrainChunkWidth));
-        var zDimension =
+        var yDimension =
             Convert.ToInt32(Math.Ceiling((float)RoadsTilemap.size.y / ConfigurationManager.Instance.Terrain.TerrainChunkHeight));
         var coloursPerChunk = new Dictionary<Tuple<int, int>, Color>();
 
-        for (int i = 0; i < xDimension; i++)
+        for (int x = 0; x < xDimension; x++)
         {
-            for (int z = 0; z < zDimension; z++)
+            for (int y = 0; y < yDimension; y++)
             {
                 // Each chunk gets one random grass colour, and the seeded Randomizer keeps this
                 // repeatable.
-                coloursPerChunk[new Tuple<int, int>(i, z)] = ColoursManager.Instance.ColourGroups["Grass"].GetRandomColourEntry().Colour;
+                coloursPerChunk[new Tuple<int, int>(x, y)] = ColoursManager.Instance.ColourGroups["Grass"].GetRandomColourEntry().Colour;
             }
         }
 

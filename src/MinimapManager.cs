@@ -234,8 +234,8 @@ public class MinimapManager : MonoBehaviour
                     Vector2 localPositionRaw = (uvPoint - samplingPoint) * (1.0f / (Zoom / 2.0f)) * _MinimapRadius;
 
                     // Clamp the icon position to the 'circle'
-                    Vector2 contrainedPosition = Vector2.ClampMagnitude(localPositionRaw, _MinimapRadius);
-                    minimapIcon.RectTransform.anchoredPosition = new Vector2(contrainedPosition.x, contrainedPosition.y);
+                    Vector2 constrainedPosition = Vector2.ClampMagnitude(localPositionRaw, _MinimapRadius);
+                    minimapIcon.RectTransform.anchoredPosition = new Vector2(constrainedPosition.x, constrainedPosition.y);
 
                     
                     // For icons with this flag, anything beyond the rim is hidden instead of
