@@ -107,7 +107,7 @@ public class AudioManager : MonoBehaviour
         AudioSource audioSource = _SFXSources.FirstOrDefault(x => !x.isPlaying);
 
         //No SFX sound is free.
-        if (audioSource == null || audioSource == default(AudioSource))
+        if (audioSource == null)
         {
             audioSource = Instance.gameObject.AddComponent<AudioSource>();
             _SFXSources.Add(audioSource);
@@ -353,7 +353,7 @@ public class AudioManager : MonoBehaviour
                 var audioGroupNodes = xmlDocument.Root.Elements("AudioGroup");
                 foreach (XElement audioGroupNode in audioGroupNodes)
                 {
-                    string groupID = audioGroupNode.Attribute("ID").Value.ToString();
+                    string groupID = audioGroupNode.Attribute("ID").Value;
 
                     Dictionary<string, AudioFile> fileList = new Dictionary<string, AudioFile>();
 
@@ -363,7 +363,7 @@ public class AudioManager : MonoBehaviour
                     //There should be a unique ID attribute for each audio node.
                     foreach (var audioFileNode in audioDescendantNodes) //Load audio file.
                     {
-                        string fileID = audioFileNode.Attribute("ID").Value.ToString();
+                        string fileID = audioFileNode.Attribute("ID").Value;
                         fileList[fileID] = LoadFile(audioFileNode);
                     }
 

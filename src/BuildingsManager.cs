@@ -168,7 +168,7 @@ public class BuildingsManager : MonoBehaviour
                 TileBase leftTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(tilePos.x - 1, tilePos.y, tilePos.z));
                 if (leftTile != null)
                 {
-                    if (((Tile)leftTile).name.Contains("Road"))
+                    if (leftTile.name.Contains("Road"))
                     {
                         availableRotations.Add(90f);
                     }
@@ -180,7 +180,7 @@ public class BuildingsManager : MonoBehaviour
                 TileBase rightTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(tilePos.x + 1, tilePos.y, tilePos.z));
                 if (rightTile != null)
                 {
-                    if (((Tile)rightTile).name.Contains("Road"))
+                    if (rightTile.name.Contains("Road"))
                     {
                         availableRotations.Add(270f);
                     }
@@ -192,7 +192,7 @@ public class BuildingsManager : MonoBehaviour
                 TileBase aboveTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(tilePos.x, tilePos.y + 1, tilePos.z));
                 if (aboveTile != null)
                 {
-                    if (((Tile)aboveTile).name.Contains("Road"))
+                    if (aboveTile.name.Contains("Road"))
                     {
                         availableRotations.Add(180f);
                     }
@@ -204,7 +204,7 @@ public class BuildingsManager : MonoBehaviour
                 TileBase belowTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(tilePos.x, tilePos.y - 1, tilePos.z));
                 if (belowTile != null)
                 {
-                    if (((Tile)belowTile).name.Contains("Road"))
+                    if (belowTile.name.Contains("Road"))
                     {
                         availableRotations.Add(0f);
                     }
@@ -472,10 +472,7 @@ public class BuildingsManager : MonoBehaviour
             // turned 90° covers 1 column and 3 rows.
             if(rotation == 90 || rotation == 270)
             {
-                float tempX = modelSize.x;
-                float tempY = modelSize.y;
-
-                modelSize = new Vector2(tempY, tempX);
+                modelSize = new Vector2(modelSize.y, modelSize.x);
             }
         }
 

@@ -194,7 +194,7 @@ public class CollectionMission : Mission
         Randomizer.Regenerate();
         // Destinations are picked independently and with replacement, so the same cell can be
         // chosen more than once.
-        int numDestinations = (int)(Randomizer.RNG.Next(missionConfig.DestinationsLowerRange, missionConfig.DestinationsUpperRange));
+        int numDestinations = Randomizer.RNG.Next(missionConfig.DestinationsLowerRange, missionConfig.DestinationsUpperRange);
         List<Vector3Int> destinations = new List<Vector3Int>();
         for (int i = 0; i < numDestinations; i++)
         {
@@ -226,7 +226,7 @@ public class CollectionMission : Mission
         int missionTime = GenerateTimeForDifficulty(timeConfig, originPos, destPos) + (missionConfig.TimePerDestination * numDestinations);
         // The time is rounded up to a multiple of RoundFactor, for example 43210 with factor 5000
         // becomes 45000, so the time never drops below the computed value.
-        missionTime = Convert.ToInt32(Math.Ceiling(missionTime * ((float)1f / ConfigurationManager.Instance.Missions.Core.Time.RoundFactor))
+        missionTime = Convert.ToInt32(Math.Ceiling(missionTime * (1f / ConfigurationManager.Instance.Missions.Core.Time.RoundFactor))
                                             * ConfigurationManager.Instance.Missions.Core.Time.RoundFactor);
 
         return new CollectionDifficultyData(missionTime, money, destinations);

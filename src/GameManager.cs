@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Tilemaps;
-using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -132,40 +130,25 @@ public class GameManager : MonoBehaviour
         MinimapManager.Instance.Initialize(MinimapGameObject, Camera.main);
         this.Money = ConfigurationManager.Instance.Player.StartingMoney;
 
-        var sw1 = new Stopwatch();
-        var sw2 = new Stopwatch();
-
-        sw1.Start();
-        sw2.Start();
-        
         RoadsPass();
-        sw2.Restart();
         
         StreetsPass();
-        sw2.Restart();
         
         // Not awaited. PlaceBuildings still runs synchronously before the first await, so
         // buildings exist before the terrain pass. Only the failure message box finishes later.
         BuildingsPass(); // Async
-        sw2.Restart();
         
         TerrainPass();
-        sw2.Restart();
             
         CollisionPass();
-        sw2.Restart();
         
         // Not awaited either, so a failure message appears without blocking the car setup that
         // follows.
         MinimapPass(); // Async
-        sw2.Restart();
 
         // Runs last so the car is placed on a finished city and its icon is added after the
         // minimap is built.
         CarsPass(centre);
-        
-        sw2.Stop();
-        sw1.Stop();
 
         // Picks one track per new game. RestartAmbientMusic later returns to this same track.
         _AmbientMusicFile = AudioManager.Instance.AudioGroups["AmbienceBGMGroup"].GetRandomFile();
@@ -185,7 +168,7 @@ public class GameManager : MonoBehaviour
         
         // Unity defers Destroy until the end of the frame, so the old object briefly coexists with
         // the new instance.
-        Object.Destroy(PlayerCarGameObject.gameObject);
+        Object.Destroy(PlayerCarGameObject);
             
         PlayerCarGameObject = Instantiate(playerCarGameObject);
         // A fixed name lets other code find the player car by name regardless of which prefab was
@@ -352,9 +335,8 @@ public class GameManager : MonoBehaviour
             foreach (var pair in noiseTiles)
             {
                 var key = pair.Key;
-                var value = pair.Value;
                 
-                var curColour = TerrainTilemap.GetColor(new Vector3Int(key.x, key.y, key.z));
+                var curColour = TerrainTilemap.GetColor(key);
                 
                 // At the map edges a missing neighbour falls back to the tile's own colour.
                 var colourWest = curColour;

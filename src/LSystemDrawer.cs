@@ -88,7 +88,7 @@ public class LSystemDrawer : MonoBehaviour
 
                 // A cell counts as road only if its tile name contains "Road"; the tile IDs used
                 // below must keep that word or later cells will stop seeing their neighbours.
-                if (currentTile != null && ((Tile)currentTile).name.Contains("Road") == true)
+                if (currentTile != null && currentTile.name.Contains("Road") == true)
                 {
                     TileBase upTile = null;
                     TileBase downTile = null;
@@ -101,7 +101,7 @@ public class LSystemDrawer : MonoBehaviour
                     {
                         leftTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(currentCellPosition.x - 1, currentCellPosition.y, currentCellPosition.z));
 
-                        if (leftTile != null && ((Tile)leftTile).name.Contains("Road") == false)
+                        if (leftTile != null && leftTile.name.Contains("Road") == false)
                         {
                             leftTile = null;
                         }
@@ -111,7 +111,7 @@ public class LSystemDrawer : MonoBehaviour
                     {
                         rightTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(currentCellPosition.x + 1, currentCellPosition.y, currentCellPosition.z));
 
-                        if (rightTile != null && ((Tile)rightTile).name.Contains("Road") == false)
+                        if (rightTile != null && rightTile.name.Contains("Road") == false)
                         {
                             rightTile = null;
                         }
@@ -121,7 +121,7 @@ public class LSystemDrawer : MonoBehaviour
                     {
                         upTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(currentCellPosition.x, currentCellPosition.y + 1, currentCellPosition.z));
 
-                        if (upTile != null && ((Tile)upTile).name.Contains("Road") == false)
+                        if (upTile != null && upTile.name.Contains("Road") == false)
                         {
                             upTile = null;
                         }
@@ -131,7 +131,7 @@ public class LSystemDrawer : MonoBehaviour
                     {
                         downTile = GameManager.Instance.RoadsTilemap.GetTile(new Vector3Int(currentCellPosition.x, currentCellPosition.y - 1, currentCellPosition.z));
 
-                        if (downTile != null && ((Tile)downTile).name.Contains("Road") == false)
+                        if (downTile != null && downTile.name.Contains("Road") == false)
                         {
                             downTile = null;
                         }

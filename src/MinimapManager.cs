@@ -235,7 +235,7 @@ public class MinimapManager : MonoBehaviour
 
                     // Clamp the icon position to the 'circle'
                     Vector2 constrainedPosition = Vector2.ClampMagnitude(localPositionRaw, _MinimapRadius);
-                    minimapIcon.RectTransform.anchoredPosition = new Vector2(constrainedPosition.x, constrainedPosition.y);
+                    minimapIcon.RectTransform.anchoredPosition = constrainedPosition;
 
                     
                     // For icons with this flag, anything beyond the rim is hidden instead of

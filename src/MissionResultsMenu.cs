@@ -57,11 +57,11 @@ public class MissionResultsMenu : MonoBehaviour
         {
             if (passed)
             {
-                WagerRacePassedMenu.Show((WagerRaceMission)(mission));
+                WagerRacePassedMenu.Show((WagerRaceMission)mission);
             }
             else
             {
-                WagerRaceFailedMenu.Show((WagerRaceMission)(mission));
+                WagerRaceFailedMenu.Show((WagerRaceMission)mission);
             }
         }
     }

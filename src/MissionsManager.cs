@@ -187,8 +187,8 @@ public class MissionsManager : MonoBehaviour
             int chunkY = System.Convert.ToInt32(System.Math.Floor(GameManager.Instance.PlayerCarGameObject.transform.position.y / ConfigurationManager.Instance.Missions.MissionSpawnChunkSize) * ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
 
             // Convert to chunk grid-relative coordinates
-            int chunkGridX = System.Convert.ToInt32(chunkX / ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
-            int chunkGridY = System.Convert.ToInt32(chunkY / ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
+            int chunkGridX = chunkX / ConfigurationManager.Instance.Missions.MissionSpawnChunkSize;
+            int chunkGridY = chunkY / ConfigurationManager.Instance.Missions.MissionSpawnChunkSize;
 
             // Any chunk change resets the timer and despawns, so missions only spawn after a
             // continuous stay in one chunk.

@@ -69,9 +69,9 @@ public class StreetsManager : MonoBehaviour
     /// </summary>
     public void IdentifyStreets()
     {
-        for (int y = 0; y < GameManager.Instance.RoadsTilemap.size.y - 0; y++)
+        for (int y = 0; y < GameManager.Instance.RoadsTilemap.size.y; y++)
         {
-            for (int x = 0; x < GameManager.Instance.RoadsTilemap.size.x - 0; x++)
+            for (int x = 0; x < GameManager.Instance.RoadsTilemap.size.x; x++)
             {
                 Vector3Int tilePos = new Vector3Int(x, y, Constants.TilemapZPosition);
                 TileBase tileBase = GameManager.Instance.RoadsTilemap.GetTile(tilePos);
@@ -115,9 +115,9 @@ public class StreetsManager : MonoBehaviour
         }
 
         // The column pass uses the same scheme as the row pass, but only for vertical road tiles.
-        for (int x = 0; x < GameManager.Instance.RoadsTilemap.size.x - 0; x++)
+        for (int x = 0; x < GameManager.Instance.RoadsTilemap.size.x; x++)
         {
-            for (int y = 0; y < GameManager.Instance.RoadsTilemap.size.y - 0; y++)
+            for (int y = 0; y < GameManager.Instance.RoadsTilemap.size.y; y++)
             {
                 Vector3Int tilePos = new Vector3Int(x, y, Constants.TilemapZPosition);
                 TileBase tileBase = GameManager.Instance.RoadsTilemap.GetTile(tilePos);
@@ -182,7 +182,6 @@ public class StreetsManager : MonoBehaviour
         int randomPrefixIndex = Randomizer.RNG.Next(0, _Prefixes.Count);
         Randomizer.Regenerate();
         int randomSuffixIndex = Randomizer.RNG.Next(0, _Suffixes.Count);
-        string streetName = _Prefixes[randomPrefixIndex] + " " + _Suffixes[randomSuffixIndex];
-        return streetName;
+        return _Prefixes[randomPrefixIndex] + " " + _Suffixes[randomSuffixIndex];
     }
 }

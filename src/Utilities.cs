@@ -26,7 +26,7 @@ public static class Utilities
     /// </summary>
     public static int Wrap(int input, int range)
     {
-        return Convert.ToInt32(((input % range) + range) % range);
+        return ((input % range) + range) % range;
     }
 
     public static string GenerateRandomCitySeed()

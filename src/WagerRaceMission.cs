@@ -93,7 +93,7 @@ public class WagerRaceMission : Mission
         // value.
         Destination = DifficultyData[SelectedDifficulty].Destination;
 
-        MinimapManager.Instance.AddIcon((Vector3)DifficultyData[SelectedDifficulty].Destination, Constants.WagerRaceDestinationIconName, ColoursManager.Instance.Colours["MissionDestinationIcon"].Colour, ConfigurationManager.Instance.Missions.WagerRace.DestinationIconRenderSize, 0, Resources.Load<Sprite>("Minimap/Icons/minimapDestinationIcon"));
+        MinimapManager.Instance.AddIcon(DifficultyData[SelectedDifficulty].Destination, Constants.WagerRaceDestinationIconName, ColoursManager.Instance.Colours["MissionDestinationIcon"].Colour, ConfigurationManager.Instance.Missions.WagerRace.DestinationIconRenderSize, 0, Resources.Load<Sprite>("Minimap/Icons/minimapDestinationIcon"));
 
         _TimeRemaining = DifficultyData[SelectedDifficulty].Time;
 
