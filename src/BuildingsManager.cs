@@ -600,7 +600,7 @@ public class BuildingsManager : MonoBehaviour
                                                 buildingID,
                                                 garageIconColour,
                                                 ConfigurationManager.Instance.Minimap.GarageIconRenderSize,
-                                                2,
+                                                (int)Constants.MinimapIconFlags.ShowOnlyWithinCircle,
                                                 Resources.Load<Sprite>("Minimap/Icons/minimapGarageIcon"));
 
                 Garages[tileInfo.Position] = tileInfo;

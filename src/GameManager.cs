@@ -183,7 +183,7 @@ public class GameManager : MonoBehaviour
             
         // The new instance needs its own minimap icon, because the old icon was tied to the
         // destroyed object.
-        MinimapManager.Instance.AddIcon(PlayerCarGameObject, Constants.PlayerCarIconName, ColoursManager.Instance.Colours["MinimapPlayer"].Colour, ConfigurationManager.Instance.Minimap.PlayerIconRenderSize, 4, Resources.Load<Sprite>("Minimap/Icons/minimapPlayerIcon"));
+        MinimapManager.Instance.AddIcon(PlayerCarGameObject, Constants.PlayerCarIconName, ColoursManager.Instance.Colours["MinimapPlayer"].Colour, ConfigurationManager.Instance.Minimap.PlayerIconRenderSize, (int)Constants.MinimapIconFlags.SyncRotationWithReferenceObject, Resources.Load<Sprite>("Minimap/Icons/minimapPlayerIcon"));
         OnPlayerCarChanged();
     }
 
@@ -405,7 +405,7 @@ public class GameManager : MonoBehaviour
     {
         if (ConfigurationManager.Instance.Minimap.IsEnabled)
         {
-            MinimapManager.Instance.AddIcon(PlayerCarGameObject, Constants.PlayerCarIconName, ColoursManager.Instance.Colours["MinimapPlayer"].Colour, ConfigurationManager.Instance.Minimap.PlayerIconRenderSize, 4, Resources.Load<Sprite>("Minimap/Icons/minimapPlayerIcon"));
+            MinimapManager.Instance.AddIcon(PlayerCarGameObject, Constants.PlayerCarIconName, ColoursManager.Instance.Colours["MinimapPlayer"].Colour, ConfigurationManager.Instance.Minimap.PlayerIconRenderSize, (int)Constants.MinimapIconFlags.SyncRotationWithReferenceObject, Resources.Load<Sprite>("Minimap/Icons/minimapPlayerIcon"));
             if (!MinimapManager.Instance.CreateMinimap())
             {
                 // Hides the minimap rather than showing a broken one.
@@ -436,7 +436,7 @@ public class GameManager : MonoBehaviour
 
         // Rotates the car 90 degrees when it starts on a horizontal road, so it faces along the
         // road.
-        if(RoadsTilemap.GetTile(RoadsTilemap.WorldToCell(centre)).name.Contains("horRoad"))
+        if(RoadsTilemap.GetTile(RoadsTilemap.WorldToCell(centre)).name.Contains(Constants.HorizontalRoadTileID))
         {
             PlayerCarGameObject.transform.eulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
         }
