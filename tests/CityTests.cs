@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.Tilemaps;
 
 /// <summary>
-/// Issue 5: the city that GameManager generates from a seed, the L-system rewriting and the Pathfinder.
+/// The city that GameManager generates from a seed, the L-system rewriting and the Pathfinder.
 /// </summary>
 public class CityTests
 {

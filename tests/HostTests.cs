@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// Issue 7: a typed session through host/Commands, read from what it prints.
+/// A typed session through host/Commands, read from what it prints.
 /// </summary>
 public class HostTests
 {

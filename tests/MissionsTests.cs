@@ -3,7 +3,7 @@ using UnityEngine;
 using static Constants;
 
 /// <summary>
-/// Issue 6: missions spawned in the player's chunk, opened and started through the MissionInfoMenu, driven to
+/// Missions spawned in the player's chunk, opened and started through the MissionInfoMenu, driven to
 /// their end, and the results overlay and menu.
 /// </summary>
 public class MissionsTests

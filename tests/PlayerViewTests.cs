@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Issue 11: what the player sees around the car: camera, street name, minimap, message box, and another car.
+/// What the player sees around the car: camera, street name, minimap, message box, and another car.
 /// </summary>
 public class PlayerViewTests
 {

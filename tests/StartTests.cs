@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Tilemaps;
 
 /// <summary>
-/// Issue 4: the Preloader loads every manager before the city is generated, stops the game on a broken data
+/// The Preloader loads every manager before the city is generated, stops the game on a broken data
 /// file, and the settings last to the next start.
 /// </summary>
 public class StartTests
