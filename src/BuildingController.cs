@@ -11,9 +11,9 @@ public class BuildingController : MonoBehaviour
     {
         Vector3Int cellPos = GameManager.Instance.BuildingsTilemap.WorldToCell(this.gameObject.transform.position);
 
-        foreach(var kvp in BuildingsManager.Instance.RoadBuildings)
+        foreach(var roadBuilding in BuildingsManager.Instance.RoadBuildings)
         {
-            BuildingsManager.BuildingTileInfo dataRef = kvp.Value;
+            BuildingsManager.BuildingTileInfo dataRef = roadBuilding.Value;
 
             if(dataRef.IsOccupied)
             {
@@ -22,11 +22,11 @@ public class BuildingController : MonoBehaviour
                     // Exact Vector3 equality: positions must be identical, not just close.
                     if (dataRef.BuildingGameObject.transform.position == this.gameObject.transform.position) //Match. It's a very inefficient method.
                     {
-                        foreach(var kvp2 in MissionsManager.Instance.GeneratedMissions)
+                        foreach(var generatedMission in MissionsManager.Instance.GeneratedMissions)
                         {
-                            if(kvp2.Value.MissionSpawnPosition == kvp.Key)
+                            if(generatedMission.Value.MissionSpawnPosition == roadBuilding.Key)
                             {
-                                return kvp2.Value;
+                                return generatedMission.Value;
                             }
                         }
                     }

@@ -206,10 +206,10 @@ public class BuildingsInfo
         var buildingInstanceNodes = xmlDocument.Root.Element("Buildings").Descendants("BuildingInstance").Select(ele => ele).ToList();
         for (int i = 0; i < buildingInstanceNodes.Count; i++)
         {
-            BuildingInstance model = new BuildingInstance();
-            if (model.Parse(buildingInstanceNodes[i]))
+            BuildingInstance buildingInstance = new BuildingInstance();
+            if (buildingInstance.Parse(buildingInstanceNodes[i]))
             {
-                Buildings.Add(model.ID, model);
+                Buildings.Add(buildingInstance.ID, buildingInstance);
             }
             else
             {

@@ -143,9 +143,9 @@ public class StreetsManager : MonoBehaviour
                     }
 
                     string streetName = GenerateStreetName();
-                    foreach (var h in verticalStreet)
+                    foreach (var v in verticalStreet)
                     {
-                        Streets[h] = streetName;
+                        Streets[v] = streetName;
                     }
                     // Skips past the vertical run in the same way as the horizontal pass does for
                     // x.
