@@ -150,7 +150,7 @@ public class BuildingsInfo
         XDocument xmlDocument = XDocument.Parse(textAsset.text);
 
         //Get skyscrapers that use a storey height multiplier.
-        var skyscraperModels = xmlDocument.Root.Element("Models").Descendants("SkyscraperModel").Select(ele => ele).ToList();
+        var skyscraperModels = xmlDocument.Root.Element("Models").Descendants("SkyscraperModel").ToList();
         for(int i = 0; i < skyscraperModels.Count; i++)
         {
             SkyscraperModel model = new SkyscraperModel();
@@ -169,7 +169,7 @@ public class BuildingsInfo
         }
 
         //Get commercial buildings that use a storey height multiplier.
-        var commercialModels = xmlDocument.Root.Element("Models").Descendants("CommercialModel").Select(ele => ele).ToList();
+        var commercialModels = xmlDocument.Root.Element("Models").Descendants("CommercialModel").ToList();
         for (int i = 0; i < commercialModels.Count; i++)
         {
             CommercialModel model = new CommercialModel();
@@ -186,7 +186,7 @@ public class BuildingsInfo
         }
 
         //Get houses.
-        var houseModels = xmlDocument.Root.Element("Models").Descendants("HouseModel").Select(ele => ele).ToList();
+        var houseModels = xmlDocument.Root.Element("Models").Descendants("HouseModel").ToList();
         for (int i = 0; i < houseModels.Count; i++)
         {
             HouseModel model = new HouseModel();
@@ -203,7 +203,7 @@ public class BuildingsInfo
         }
 
         //Parse buildings.
-        var buildingInstanceNodes = xmlDocument.Root.Element("Buildings").Descendants("BuildingInstance").Select(ele => ele).ToList();
+        var buildingInstanceNodes = xmlDocument.Root.Element("Buildings").Descendants("BuildingInstance").ToList();
         for (int i = 0; i < buildingInstanceNodes.Count; i++)
         {
             BuildingInstance buildingInstance = new BuildingInstance();

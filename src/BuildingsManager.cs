@@ -233,8 +233,8 @@ public class BuildingsManager : MonoBehaviour
             // Rounds the tile position down to the start of its mission spawn chunk. With a chunk
             // size of 8, x = 19 gives Floor(2.375) * 8 = 16, and dividing by 8 again gives chunk
             // index 2.
-            int chunkX = System.Convert.ToInt32(Math.Floor(tilePos.x / (float)ConfigurationManager.Instance.Missions.MissionSpawnChunkSize) * ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
-            int chunkY = System.Convert.ToInt32(Math.Floor(tilePos.y / (float)ConfigurationManager.Instance.Missions.MissionSpawnChunkSize) * ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
+            int chunkX = Convert.ToInt32(Math.Floor(tilePos.x / (float)ConfigurationManager.Instance.Missions.MissionSpawnChunkSize) * ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
+            int chunkY = Convert.ToInt32(Math.Floor(tilePos.y / (float)ConfigurationManager.Instance.Missions.MissionSpawnChunkSize) * ConfigurationManager.Instance.Missions.MissionSpawnChunkSize);
 
             // Dividing the chunk start by the chunk size yields a zero-based chunk index, which is
             // what BuildingTileInfo stores, not the tile coordinate of the chunk.
@@ -413,8 +413,8 @@ public class BuildingsManager : MonoBehaviour
 
             // The colliders are sized from the mesh bounds rounded to whole tiles, with a minimum
             // of 1. For example, a 2.5 by 0.3 mesh gives a width of 3 and a height of 1.
-            int width = System.Convert.ToInt32(Math.Round(mesh.bounds.size.x, 0, MidpointRounding.AwayFromZero));
-            int height = System.Convert.ToInt32(Math.Round(mesh.bounds.size.y, 0, MidpointRounding.AwayFromZero));
+            int width = Convert.ToInt32(Math.Round(mesh.bounds.size.x, 0, MidpointRounding.AwayFromZero));
+            int height = Convert.ToInt32(Math.Round(mesh.bounds.size.y, 0, MidpointRounding.AwayFromZero));
 
             if(width < 1)
                 width = 1;

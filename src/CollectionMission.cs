@@ -188,7 +188,7 @@ public class CollectionMission : Mission
         // Next excludes the upper bound. The value is rounded to a multiple of MoneyRoundFactor,
         // for example 1234 with factor 100 becomes 1200. Math.Round rounds halves to even, so 1250
         // becomes 1200.
-        int money = Convert.ToInt32(Math.Round(((float)Randomizer.RNG.Next(missionConfig.MoneyLowerRange, missionConfig.MoneyUpperRange) / (float)ConfigurationManager.Instance.Missions.Core.MoneyRoundFactor))
+        int money = Convert.ToInt32(Math.Round(((float)Randomizer.RNG.Next(missionConfig.MoneyLowerRange, missionConfig.MoneyUpperRange) / ConfigurationManager.Instance.Missions.Core.MoneyRoundFactor))
                                                 * ConfigurationManager.Instance.Missions.Core.MoneyRoundFactor);
 
         Randomizer.Regenerate();

@@ -134,7 +134,7 @@ public class MinimapManager : MonoBehaviour
                 return false;
             }
         }
-        catch (System.Exception ex)
+        catch (Exception ex)
         {
             Debug.LogError($"ERROR: Exception occurred when creating mini-map capture images. The exception is: {ex}");
             return false;

@@ -106,8 +106,6 @@ public class MissionsManager : MonoBehaviour
 
         foreach (KeyValuePair<Vector3Int, BuildingsManager.BuildingTileInfo> entry in BuildingsManager.Instance.RoadBuildings) // Iterate through road buildings dictionary
         {
-            GameManager.Instance.RoadsTilemap.GetTile(entry.Key);
-            
             // The chunk values are compared as grid coordinates, matching what Update passes in.
             if (entry.Value.ChunkX == chunkX && entry.Value.ChunkY == chunkY) // If this building is in the expected chunkX and chunkY
             {

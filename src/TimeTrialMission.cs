@@ -1,6 +1,7 @@
 using UnityEngine;
 using TMPro;
 using System.Linq;
+using System.Collections.Generic;
 
 /// <summary>
 /// Mission that asks the player to drive from the spawn building to one random road tile before a
@@ -34,7 +35,7 @@ public class TimeTrialMission : Mission
     private float _TimeRemaining = 0; // How much time the player has left on their mission timer
 
     // Defines possible rewards for each difficulty as tuples of type <time, currency>
-    public System.Collections.Generic.Dictionary<Constants.MissionDifficulties, TimeTrialDifficultyData> DifficultyData { get; private set; } = new System.Collections.Generic.Dictionary<Constants.MissionDifficulties, TimeTrialDifficultyData>();
+    public Dictionary<Constants.MissionDifficulties, TimeTrialDifficultyData> DifficultyData { get; private set; } = new Dictionary<Constants.MissionDifficulties, TimeTrialDifficultyData>();
 
     public TimeTrialMission(Vector3Int missionSpawnPos) : base(missionSpawnPos)
     {
@@ -51,7 +52,7 @@ public class TimeTrialMission : Mission
         try
         {
             // Generate destination position
-            System.Collections.Generic.List<Vector3Int> possibleDestinations = GameController.Instance.LSystem.Drawer.RoadPositions; // Get all road positions that can feasibly be reached
+            List<Vector3Int> possibleDestinations = GameController.Instance.LSystem.Drawer.RoadPositions; // Get all road positions that can feasibly be reached
             // This shuffles the shared RoadPositions list in place, so every other reader of that
             // list sees the new order.
             possibleDestinations.Shuffle(); // Shuffle them, minimising the chance of a bug randomly repeating
