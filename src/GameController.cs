@@ -14,6 +14,9 @@ public class GameController : MonoBehaviour
     public int CitySeed;
     public Vector2Int PerlinOffset;
     public int CityDensity;
+    /// <summary>
+    /// Zone sizes in percent of the city, set in Start: 15 percent skyscraper zone, 5 percent commercial zone.
+    /// </summary>
     public int SkyscrapersZoneSizePercentage;
     public int CommercialZoneSizePercentage;
     public GameObject CarPrefab;

@@ -22,9 +22,6 @@ public class GameManager : MonoBehaviour
     public MissionResultsMenu MissionResultsMenu;
     public GameObject PlayerCarGameObject;
     public GameObject TilemapGridGameObject;
-    /// <summary>
-    /// Inspector reference: 15 percent skyscraper zone, 5 percent commercial zone.
-    /// </summary>
     public DebugMenu DebugMenu;
     public CarSelector CarSelector;
     #endregion
