@@ -9,8 +9,6 @@ public class BuildingController : MonoBehaviour
     /// </summary>
     public Mission GetMission()
     {
-        Vector3Int cellPos = GameManager.Instance.BuildingsTilemap.WorldToCell(this.gameObject.transform.position);
-
         foreach(var roadBuilding in BuildingsManager.Instance.RoadBuildings)
         {
             BuildingsManager.BuildingTileInfo dataRef = roadBuilding.Value;

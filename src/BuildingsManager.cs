@@ -284,10 +284,6 @@ public class BuildingsManager : MonoBehaviour
 
             BuildingAreaSize = new Vector2Int(BuildingAreaTopRightTilePosition.x - BuildingAreaTopLeftTilePosition.x, BuildingAreaTopLeftTilePosition.y - BuildingAreaBottomLeftTilePosition.y);
 
-            Vector3Int bottomLeftCorner = new Vector3Int(GameController.Instance.LSystem.Drawer.CityBottomLeftTilePosition.x - cityBoxFillMargin,
-                                                         GameController.Instance.LSystem.Drawer.CityBottomLeftTilePosition.y - cityBoxFillMargin,
-                                                         GameController.Instance.LSystem.Drawer.CityBottomLeftTilePosition.z);
-
             // The whole building area, margin included, is stamped red on the roads tilemap.
             // Judging by the check further down, BoxFill leaves drawn road tiles in place. After
             // the fill, a red tile marks open ground and any other non-null tile is a road or a
@@ -310,7 +306,6 @@ public class BuildingsManager : MonoBehaviour
 
                     GameManager.Instance.BuildingsTilemap.SetTile(tilePos, _TransparentTile);
 
-                    TileBase tile = GameManager.Instance.BuildingsTilemap.GetTile(tilePos);
                     TileBase roadTile = GameManager.Instance.RoadsTilemap.GetTile(tilePos);
 
                     if (roadTile != null)
@@ -348,7 +343,7 @@ public class BuildingsManager : MonoBehaviour
 
             // The red marker tiles are replaced with transparent ones once every tile has been
             // classified. This step must run after the loop, because the loop reads the red names.
-            GameManager.Instance.RoadsTilemap.BoxFill(bottomLeftCorner,
+            GameManager.Instance.RoadsTilemap.BoxFill(BuildingAreaBottomLeftTilePosition,
                                                       Resources.Load("Palette Tiles/transparent") as Tile,
                                                       GameController.Instance.LSystem.Drawer.CityBottomLeftTilePosition.x - cityBoxFillMargin,
                                                       GameController.Instance.LSystem.Drawer.CityBottomLeftTilePosition.y - cityBoxFillMargin,

@@ -124,7 +124,7 @@ public static class Utilities
     public static Vector3 GetModelWorldPosition(Vector3 tilePosition, Mesh modelMesh, float rotation)
     {
         rotation = Mathf.Abs(rotation);
-        Vector2 size = new Vector2(0f, 0f);
+        Vector2 size;
 
         // A quarter turn swaps the footprint, so the mesh's y extent becomes the width. The angle
         // is made non-negative first so -90 also matches.
