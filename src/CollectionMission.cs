@@ -158,12 +158,12 @@ public class CollectionMission : Mission
             {
                 // Items are stored as road cell coordinates, so the player is converted to a cell
                 // on the same tilemap before comparing.
-                Vector3Int playerWorldPosition = GameManager.Instance.RoadsTilemap.WorldToCell(GameManager.Instance.PlayerCarGameObject.transform.position);
+                Vector3Int playerCellPosition = GameManager.Instance.RoadsTilemap.WorldToCell(GameManager.Instance.PlayerCarGameObject.transform.position);
                 // The list is iterated as a copy, because collected items are removed from it
                 // inside the loop.
                 foreach (Vector3Int itemPosition in _RemainingItemPositions.ToList())
                 {
-                    if (playerWorldPosition == itemPosition)
+                    if (playerCellPosition == itemPosition)
                     {
                         _RemainingItemPositions.Remove(itemPosition);
                         _ItemsCollected++;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Exists to hold variables used by the LSystem class that were not defined in the transpilation process, as referring to a MonoBehaviour by name is impossible.
+/// Holds the city generation settings and prefabs that the other classes read through the singleton instance.
 /// </summary>
 public class GameController : MonoBehaviour
 {

@@ -34,7 +34,7 @@ public class TimeTrialMission : Mission
 
     private float _TimeRemaining = 0; // How much time the player has left on their mission timer
 
-    // Defines possible rewards for each difficulty as tuples of type <time, currency>
+    // Defines possible rewards for each difficulty, as time and money
     public Dictionary<Constants.MissionDifficulties, TimeTrialDifficultyData> DifficultyData { get; private set; } = new Dictionary<Constants.MissionDifficulties, TimeTrialDifficultyData>();
 
     public TimeTrialMission(Vector3Int missionSpawnPos) : base(missionSpawnPos)
@@ -196,7 +196,7 @@ public class TimeTrialMission : Mission
         // in Next.
         int rewardMoney = System.Convert.ToInt32(System.Math.Round(Randomizer.RNG.Next(missionConfig.MoneyLowerRange, missionConfig.MoneyUpperRange) / (float)ConfigurationManager.Instance.Missions.Core.MoneyRoundFactor) * ConfigurationManager.Instance.Missions.Core.MoneyRoundFactor); // Scale money reward
 
-        // Generate time based on manhattan distance between mission spawn position and destination
+        // Generate time based on the road path between mission spawn position and destination
         int time = GenerateTimeForDifficulty(timeConfig, MissionSpawnPosition, Destination);
 
         // Round time (up) based on roundFactor

@@ -215,7 +215,7 @@ public class WagerRaceMission : Mission
         int index = Randomizer.RNG.Next(0, possibleDestinations.Count); // Select a random index
         Vector3Int dest = possibleDestinations[index];
 
-        // Generate time based on manhattan distance between mission spawn position and destination
+        // Generate time based on the road path between mission spawn position and destination
         int time = GenerateTimeForDifficulty(timeConfig, MissionSpawnPosition, dest);
 
         // Round time (up) based on roundFactor
